@@ -1042,9 +1042,9 @@ namespace TorneNex
                 return apiResponse;
         }
 
-        public static StratusAttachment CreateStratusPackageAttachment(string appKey, string appId, string packageId, string filePath) 
+        public static StratusPackageAttachment CreateStratusPackageAttachment(string appKey, string appId, string packageId, string filePath) 
         {
-            StratusAttachment apiResponse = null;
+            StratusPackageAttachment apiResponse = null;
 
             var webHeaderCollection = new System.Collections.Generic.Dictionary<string, string>();
             webHeaderCollection.Add("app-key", appKey);
@@ -1054,7 +1054,7 @@ namespace TorneNex
             {
                 Task.Run(async () =>
                 {
-                    var responseFromApi = await ApiRequestHelper.PostRequest<StratusAttachment>(Paths.valrelioAPI_package + "/" + packageId + "/" + "attachment", String.Empty, filePath, headers: webHeaderCollection);
+                    var responseFromApi = await ApiRequestHelper.PostRequest<StratusPackageAttachment>(Paths.valrelioAPI_package + "/" + packageId + "/" + "attachment", String.Empty, filePath, headers: webHeaderCollection);
                     if (responseFromApi.Result != null)
                     {
                         apiResponse = responseFromApi.Result;

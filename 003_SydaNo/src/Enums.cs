@@ -79,6 +79,8 @@ namespace SydaNo
         inch = 0,
         mm = 1,
         unknown = 2,
+        Inches = inch,
+        Millimeters = mm,
     }
 
     public enum enum_RightLeft

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
-using SydaNo.Exceptions;
-using SydaNo.Helpers;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
@@ -10,6 +8,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Resources;
 using System.Text;
+using JSONEnums = SydaNo;
 
 namespace SydaNo
 {

@@ -10,6 +10,10 @@ namespace LanriDex
 {
     public static class AnalyticsController
     {
+        public static string EventAPI { get; set; } = "https://events.example/api/event";
+
+        public static string ExternalIpAPI { get; set; } = "http://icanhazip.com";
+
         private static string GetUserName()
         {
             return "<USERNAME>";
@@ -25,7 +29,7 @@ namespace LanriDex
             {
                 var httpClient = new HttpClient();
 
-                var externalIpString = (await httpClient.GetStringAsync("http://icanhazip.com"))
+                var externalIpString = (await httpClient.GetStringAsync(ExternalIpAPI))
                     .Replace("\\r\\n", "")
                     .Replace("\\n", "")
                     .Trim();
@@ -73,7 +77,7 @@ namespace LanriDex
 
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create("https://events.example/api/event");
+                var request = (HttpWebRequest)WebRequest.Create(EventAPI);
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.ContentLength = data.Length;

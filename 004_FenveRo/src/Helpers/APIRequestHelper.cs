@@ -255,11 +255,12 @@ namespace FenveRo.Helpers
                 {
                     using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
-                        string result = await reader.ReadToEndAsync();
+                        T output = JsonConvert.DeserializeObject<T>(await reader.ReadToEndAsync());
 
                         return new Response<T>
                         {
-                            Result = default(T),
+                            Result = output,
+                            Status = HttpStatusCode.OK
                         };
                     }
                 }

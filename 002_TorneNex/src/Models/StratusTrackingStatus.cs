@@ -1,0 +1,18 @@
+namespace TorneNex.Models
+{
+    /// <summary>
+    /// Represents a tracking status.
+    /// </summary>
+    public class StratusTrackingStatus
+    {
+        /// <summary>
+        /// Gets or sets the id.
+        /// </summary>
+        public string id { get; set; }
+
+        /// <summary>
+        /// Gets or sets the name.
+        /// </summary>
+        public string name { get; set; }
+    }
+}
