@@ -51,7 +51,7 @@ namespace ZenbeRia.Controllers
                             {
                                 Selected = false,
                                 AssemblyId = assembly.Identifier.GUID.ToString(),
-                                AssemblyName = string.Format("{0} {1} {2}", assembly.Name, assembly.AssemblyNumber.Prefix, assembly.AssemblyNumber.StartNumber),
+                                AssemblyName = GetAssemblyName(assembly),
                                 AssemblyLevel = customGrouping ? GetCustomParameter(assembly, customParameter) : phase.PhaseName
                             });
                         }
@@ -59,6 +59,11 @@ namespace ZenbeRia.Controllers
                     catch { }
                 }
             });
+        }
+
+        internal static string GetAssemblyName(Assembly assembly)
+        {
+            return string.Format("{0} {1} {2}", assembly.Name, assembly.AssemblyNumber.Prefix, assembly.AssemblyNumber.StartNumber);
         }
 
         private static string GetCustomParameter(Assembly ai, string customParameter)

@@ -280,8 +280,9 @@ namespace ZenbeRia.Controllers
                 double count = Math.Ceiling((Helpers.PSUtils.DistanceTo(endPoint1, endPoint2) + len / 2) / len);
                 var dist = Helpers.PSUtils.DistanceTo(endPoint1, endPoint2);
                 Vector3D vector = endPoint2 - endPoint1;
-                adjEndPoint1 = endPoint1 - vector * (len / 2);
-                adjEndPoint2 = endPoint2 + vector * (len / 2);
+                vector.Normalize();
+                adjEndPoint1 = endPoint1 - vector * ((count * len - dist) / 2);
+                adjEndPoint2 = endPoint2 + vector * ((count * len - dist) / 2);
             }
             catch
             {

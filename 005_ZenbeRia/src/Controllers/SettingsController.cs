@@ -107,6 +107,11 @@ namespace ZenbeRia.Controllers
                 frmSettings.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 frmSettings.ShowDialog();
             }
+            ApplyColorTheme();
+        }
+
+        internal static void ApplyColorTheme()
+        {
             TraceLog.Info("Setting Theme.");
             Settings.Default.ColorMode = psSettings.colorTheme;
             if (psSettings.colorTheme == "Light")

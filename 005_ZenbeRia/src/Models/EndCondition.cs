@@ -1,4 +1,3 @@
-using FenveRo.Tekla;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using DevExpress.Images;
 using System.Xml.Linq;
 using System.Diagnostics;
 using ZenbeRia.Models;
@@ -298,6 +297,7 @@ namespace ZenbeRia.Views
 
             cmbPSProperty.ItemsSource = propertyList;
             cmbFilterProperty.ItemsSource = propertyList;
+            cmbStrutProperty.ItemsSource = propertyList;
 
             List<string> cloudList = new List<string>();
 

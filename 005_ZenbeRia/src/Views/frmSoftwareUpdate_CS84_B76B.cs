@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Bars;
 using ZenbeRia;
 using ZenbeRia.Helpers;
 using ZenbeRia.Models;

@@ -1,0 +1,10 @@
+namespace ZenbeRia
+{
+    public enum MessageType
+    {
+        Information,
+        Success,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZenbeRia.Models
+{
+    public enum ConnectVersion
+    {
+        Revit,
+        AutoCAD,
+        Inventor,
+        SDS2,
+        Tekla
+    }
+}

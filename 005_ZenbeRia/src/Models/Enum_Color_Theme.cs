@@ -1,0 +1,8 @@
+namespace ZenbeRia.Models
+{
+    public enum Enum_Color_Theme
+    {
+        Light,
+        Dark
+    }
+}
