@@ -39,7 +39,7 @@ namespace FenveRo
             if (!string.IsNullOrEmpty(authResponse.jwt))
             {
                 CloudController.token = authResponse.jwt;
-                string str = CloudController.token.Split('.')[1];
+                string str = CloudController.token.Split('.')[1].Replace('-', '+').Replace('_', '/');
                 JWTPayload jwtPayload = JsonConvert.DeserializeObject<JWTPayload>(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(str + new string('=', (4 - str.Length % 4) % 4))));
                 CloudController.token_expiration = jwtPayload.exp;
             }
