@@ -51,7 +51,7 @@ namespace ZenbeRia.Controllers
             if (!File.Exists(outFile))
             {
                 System.IO.File.Create(outFile).Close();
-                SaveSettings();
+                result = SaveSettings();
             }
             else if (File.Exists(outFile))
             {
