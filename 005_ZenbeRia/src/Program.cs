@@ -14,9 +14,9 @@ namespace ZenbeRia
         internal static Model model { get; set; }
 
         /// <summary>
-        /// The main window of the running program.
+        /// The main window of the running program, read on its own thread so that any thread may ask.
         /// </summary>
-        internal static frmMain mainForm => Application.Current?.MainWindow as frmMain;
+        internal static frmMain mainForm => Application.Current?.Dispatcher.Invoke(() => Application.Current.MainWindow as frmMain);
 
         [STAThread]
         public static void Main()

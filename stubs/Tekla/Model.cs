@@ -72,7 +72,7 @@ namespace Tekla.Structures.Model
     public abstract class ModelObject
     {
         private readonly Dictionary<string, object> userProperties = new Dictionary<string, object>();
-        private Phase phase = new Phase(1, "Phase 1");
+        private readonly Phase phase = new Phase(1, "Phase 1");
 
         public Identifier Identifier { get; set; } = new Identifier();
 
@@ -126,19 +126,11 @@ namespace Tekla.Structures.Model
             return true;
         }
 
-        public bool SetPhase(Phase phase)
-        {
-            this.phase = phase;
-            return true;
-        }
-
         public virtual ModelObjectEnumerator GetChildren() => new ModelObjectEnumerator(new ModelObject[0]);
     }
 
     public class Phase
     {
-        public Phase() { }
-
         public Phase(int phaseNumber, string phaseName)
         {
             PhaseNumber = phaseNumber;
@@ -232,8 +224,6 @@ namespace Tekla.Structures.Model
 
     public class ContourPoint : Point
     {
-        public ContourPoint() { }
-
         public ContourPoint(Point point, object chamfer) : base(point.X, point.Y, point.Z) { }
     }
 
