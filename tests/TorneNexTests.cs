@@ -56,6 +56,14 @@ namespace ZenbeRia.Tests
         }
 
         [Fact]
+        public void AnUnreachableServiceAnswersNothing()
+        {
+            Paths.RootAPI = "http://127.0.0.1:1";
+            Assert.False(StratusController.CheckConnection(Key, AppId));
+            Assert.Null(StratusController.GetStratusTools(Key, AppId));
+        }
+
+        [Fact]
         public void ProjectsModelsAndPackagesAreReadAcrossPages()
         {
             Assert.Equal(new[] { "p1", "p2", "p3", "p4", "p5" }, StratusController.GetStratusProjects(Key, AppId).Select(x => x.id));
