@@ -1,6 +1,7 @@
 using DevExpress.Xpf.Core;
 using FileLogger;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
@@ -29,7 +30,6 @@ namespace ZenbeRia.Views
 
         private async void frmMain_Loaded(object sender, RoutedEventArgs e)
         {
-            AnalyticsController.SubmitAnalytics("Application Opened");
             await AssemblyDataController.Initialize();
         }
 
@@ -38,16 +38,11 @@ namespace ZenbeRia.Views
             await AssemblyDataController.Initialize();
         }
 
-        private string[] CheckedAssemblies()
-        {
-            return AssemblyDataController.assemblies.Where(x => x.Selected).Select(x => x.AssemblyId).ToArray();
-        }
-
         private bool HasCheckedAssemblies()
         {
-            if (CheckedAssemblies().Any())
+            PS_JSON_Controller.selectedAssemblies = AssemblyDataController.assemblies.Where(x => x.Selected).Select(x => x.AssemblyId).ToList();
+            if (PS_JSON_Controller.selectedAssemblies.Any())
             {
-                PS_JSON_Controller.selectedAssemblies = CheckedAssemblies().ToList();
                 return true;
             }
             ConfirmationViewUtility.DisplayConfirmationView("No spools are checked. Check the spools to use first.", MessageType.Warning);
@@ -56,7 +51,11 @@ namespace ZenbeRia.Views
 
         private bool HasSelectedElements()
         {
-            PS_JSON_Controller.selectedElements = new Tekla.Structures.Model.UI.ModelObjectSelector().GetSelectedObjects().Cast<ModelObject>().ToList();
+            PS_JSON_Controller.selectedElements = new List<ModelObject>();
+            foreach (ModelObject modelObject in new Tekla.Structures.Model.UI.ModelObjectSelector().GetSelectedObjects())
+            {
+                PS_JSON_Controller.selectedElements.Add(modelObject);
+            }
             if (PS_JSON_Controller.selectedElements.Any())
             {
                 return true;
