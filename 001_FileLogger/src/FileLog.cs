@@ -289,7 +289,7 @@ namespace FileLogger
                             _createNewLog = false;
 
                             // create unique filename to rotate into
-                            string now = DateTime.Now.ToString("yyyy-MM-dd_hh-mm-ss");
+                            string now = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
                             string newFilename = filename + "_" + now;
                             newArchiveFile = Path.Combine(directory, newFilename);
                             newArchiveFile = Path.ChangeExtension(newArchiveFile, ext);

@@ -21,14 +21,18 @@ namespace WebServices
             JsonArray parts = Store.List(data, "project_parts");
             JsonArray files = Store.List(data, "project_files");
             int tokenSeconds = (int?)data["tokenSeconds"] ?? 3600;
-            var tokens = new Dictionary<string, long>();
+            var tokens = new Dictionary<string, (long Exp, string User)>();
             byte[] secret = RandomNumberGenerator.GetBytes(32);
+
+            string Token(HttpRequest request)
+            {
+                string header = request.Headers.Authorization.ToString();
+                return header.StartsWith("Bearer ") ? header.Substring(7) : string.Empty;
+            }
 
             IResult? Refused(HttpRequest request)
             {
-                string header = request.Headers.Authorization.ToString();
-                string token = header.StartsWith("Bearer ") ? header.Substring(7) : string.Empty;
-                bool valid = tokens.TryGetValue(token, out long exp) && exp >= DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                bool valid = tokens.TryGetValue(Token(request), out var token) && token.Exp >= DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 return valid && request.Headers["app-key"] == Store.Text(data, "appKey") ? null : Store.Message("Unauthorized", 401);
             }
 
@@ -57,14 +61,14 @@ namespace WebServices
                 });
                 string jwt = unsigned + "." + Base64Url(HMACSHA256.HashData(secret, Encoding.UTF8.GetBytes(unsigned)));
                 lock (Store.Lock)
-                    tokens[jwt] = now + tokenSeconds;
+                    tokens[jwt] = (now + tokenSeconds, Store.Text(user, "user_id"));
                 return Store.Json(new JsonObject { ["message"] = "Successful Login", ["jwt"] = jwt });
             });
 
             app.MapGet(Api + "/account/read.php", (HttpRequest request) => Refused(request) ?? Store.Json(new JsonObject
             {
                 ["message"] = "Accounts found.",
-                ["accounts"] = new JsonArray(users.OfType<JsonObject>().Select(x => (JsonNode)new JsonObject
+                ["accounts"] = new JsonArray(Store.Where(users, ("user_id", tokens[Token(request)].User)).Select(x => (JsonNode)new JsonObject
                 {
                     ["user_id"] = (int?)x["user_id"],
                     ["display_name"] = Store.Text(x, "display_name"),

@@ -1,7 +1,7 @@
 // Stand-in for the three web services the library parts call, for tests and tries on this machine:
 // the ZenbeRia Cloud portal (Portal.cs), the TorneNex service (TorneNex.cs) and the usage-events
 // service (Events.cs). Data is held in memory, seeded from the JSON file given with --data.
-// Start: dotnet WebServices.dll --urls http://127.0.0.1:5080 --data seed.json
+// Start: dotnet run --project stubs/WebServices -- --urls http://127.0.0.1:5080 --data seed.json
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using WebServices;

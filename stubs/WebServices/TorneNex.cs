@@ -126,9 +126,10 @@ namespace WebServices
                 return Guarded(r, () =>
                 {
                     JsonObject? part = Store.Where(parts, ("id", uniqueId)).FirstOrDefault();
-                    if (part != null)
-                        part["isCut"] = string.Equals(r.Query["iscut"], "true", StringComparison.OrdinalIgnoreCase);
-                    return SetTrackingStatus(part, body);
+                    IResult result = SetTrackingStatus(part, body);
+                    if (result is not IStatusCodeHttpResult { StatusCode: 404 })
+                        part!["isCut"] = string.Equals(r.Query["iscut"], "true", StringComparison.OrdinalIgnoreCase);
+                    return result;
                 });
             });
 
