@@ -44,8 +44,24 @@ namespace ZenbeRia.Tests
         }
 
         [Fact]
+        public void ATeeWhoseBranchIsInAnotherSpoolLeavesTheRunWhole()
+        {
+            SettingsController.psSettings.teeKeywords.Add(new TeeKeyword { Keyword = "tee" });
+            Beam run1 = Beam("PIPE", new Point(0, 0, 0), new Point(1000, 0, 0));
+            Beam tee = Beam("TEE 2\"", new Point(1000, 0, 0), new Point(1120, 0, 0));
+            Beam run2 = Beam("PIPE", new Point(1120, 0, 0), new Point(2000, 0, 0));
+            Spool(run1, tee, run2);
+            Beam("PIPE", new Point(1060, 60, 0), new Point(1060, 900, 0));
+
+            PS_JSON_Part run = Assert.Single(PS_JSON_Controller.ProcessTeeConversions(Create(run1, tee, run2)));
+            Assert.Equal("2000,0,0", run.PartEnd2.EndPoint.ToString());
+            Assert.Equal(2000m, run.Length);
+        }
+
+        [Fact]
         public void AMiteredElbowSegmentJoinsThePipeBesideIt()
         {
+            SettingsController.psSettings.dataFilters.Add(new DataFilter { PS_JSON_Property = "Length", Operation = "Greater Than", PropertyValue = "0" });
             Beam pipe = Beam("PIPE", new Point(0, 0, 0), new Point(1000, 0, 0));
             Beam segment = Beam("ELBOW", new Point(1000, 0, 0), new Point(1100, 0, 0));
             Beam next = Beam("PIPE", new Point(1100, 0, 0), new Point(1100, 800, 0));
@@ -130,6 +146,18 @@ namespace ZenbeRia.Tests
             Assert.Equal(24m, part.RodLength1);
             Assert.Equal("0,0,-7", part.PartEnd1.EndPoint.ToString());
             Assert.Equal("0,0,17", part.PartEnd2.EndPoint.ToString());
+        }
+
+        [Fact]
+        public void RoundUpInAMetricModelStepsByTheInchLength()
+        {
+            Beam rod = Beam("ROD", new Point(0, 0, 0), new Point(0, 0, 1000), profile: "D10");
+            rod.SetUserProperty("ROD", 10);
+            SettingsController.psSettings.dataMaps.Add(new DataMap { PS_JSON_Property = "RodDiameter1", Project_Property = "User.ROD" });
+            SettingsController.psSettings.roundUpHangerLengths = true;
+            SettingsController.psSettings.hangerRodLengths = 6;
+
+            Assert.Equal(1219.2m, Assert.Single(Create(rod)).RodLength1);
         }
 
         [Fact]

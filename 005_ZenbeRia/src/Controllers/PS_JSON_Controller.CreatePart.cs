@@ -200,7 +200,8 @@ namespace ZenbeRia.Controllers
 
         /// <summary>
         /// Where the branch pipe meets a tee: of the pipes in the tee's assembly, the end point
-        /// nearest the tee's midpoint that is not at one of the tee's own ends.
+        /// nearest the tee's midpoint that lies off the tee's axis and no farther from its midpoint
+        /// than the tee is long; the midpoint where no end does.
         /// </summary>
         private static Tekla.Structures.Geometry3d.Point GetBranchPoint(Beam tee)
         {
@@ -208,7 +209,8 @@ namespace ZenbeRia.Controllers
             Point3D middle = Helpers.PSUtils.GetMidPoint(start, end);
             return GetAssemblyBeams(tee)
                 .SelectMany(x => new[] { x.StartPoint, x.EndPoint })
-                .Where(x => Helpers.PSUtils.DistanceTo(ToPoint3D(x), start) >= PointTolerance && Helpers.PSUtils.DistanceTo(ToPoint3D(x), end) >= PointTolerance)
+                .Where(x => Helpers.PSUtils.DistanceTo(ToPoint3D(x), middle) <= Helpers.PSUtils.DistanceTo(start, end)
+                    && Helpers.PSUtils.DistanceTo(ToPoint3D(x), middle) * Math.Sin(Vector3D.AngleBetween(ToPoint3D(x) - middle, end - start) * Math.PI / 180) >= PointTolerance)
                 .OrderBy(x => Helpers.PSUtils.DistanceTo(ToPoint3D(x), middle))
                 .FirstOrDefault() ?? new Tekla.Structures.Geometry3d.Point(middle.X, middle.Y, middle.Z);
         }
@@ -405,16 +407,19 @@ namespace ZenbeRia.Controllers
         }
 
         /// <summary>
-        /// A hanger rod or strut takes its length from its end points, rounded up where the
-        /// settings ask for it; a strut length formula gives StrutLength where it is set.
+        /// A hanger rod or strut takes its length from its end points, rounded up in inches where
+        /// the settings ask for it; a strut length formula gives StrutLength where it is set.
         /// </summary>
         private static void SetHangerLength(PS_JSON_Part part, bool isStrut)
         {
             if (SettingsController.psSettings.roundUpHangerLengths)
             {
-                RoundUpHangerPoints(part.PartEnd1.EndPoint, part.PartEnd2.EndPoint, isStrut, out Point3D endPoint1, out Point3D endPoint2);
-                part.PartEnd1.EndPoint = endPoint1;
-                part.PartEnd2.EndPoint = endPoint2;
+                bool metric = part.Units != enum_Units.Inches;
+                Point3D ToInches(Point3D point) => metric ? ConvertXYZToImperial(point) : point;
+                Point3D FromInches(Point3D point) => metric ? ConvertXYZToMetric(new Point3D(point.X * 25.4, point.Y * 25.4, point.Z * 25.4)) : point;
+                RoundUpHangerPoints(ToInches(part.PartEnd1.EndPoint), ToInches(part.PartEnd2.EndPoint), isStrut, out Point3D endPoint1, out Point3D endPoint2);
+                part.PartEnd1.EndPoint = FromInches(endPoint1);
+                part.PartEnd2.EndPoint = FromInches(endPoint2);
             }
 
             decimal length = Math.Round((decimal)Helpers.PSUtils.DistanceTo(part.PartEnd1.EndPoint, part.PartEnd2.EndPoint), 4);

@@ -418,6 +418,8 @@ namespace ZenbeRia.Controllers
                         matchedPart.PartEnd2 = saddle.PartEnd1;
                     }
 
+                    matchedPart.Length = (decimal)(Helpers.PSUtils.DistanceTo(matchedPart.PartEnd1.EndPoint, matchedPart.PartEnd2.EndPoint));
+
                     parts.Remove(saddle);
                 }
                 else
@@ -498,6 +500,8 @@ namespace ZenbeRia.Controllers
                     {
                         match.PartEnd2 = miter.PartEnd1;
                     }
+
+                    match.Length = (decimal)(Helpers.PSUtils.DistanceTo(match.PartEnd1.EndPoint, match.PartEnd2.EndPoint));
 
                     parts.Remove(miter);
                 }

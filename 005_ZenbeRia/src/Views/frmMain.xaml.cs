@@ -66,14 +66,12 @@ namespace ZenbeRia.Views
 
         private void btnLocate_Click(object sender, RoutedEventArgs e)
         {
-            if (!HasCheckedAssemblies())
+            if (grdSpools.CurrentItem is AssemblyData assembly)
             {
+                AssemblyDataController.SetSelection(assembly.AssemblyId);
                 return;
             }
-            foreach (string assemblyId in PS_JSON_Controller.selectedAssemblies)
-            {
-                AssemblyDataController.SetSelection(assemblyId);
-            }
+            ConfirmationViewUtility.DisplayConfirmationView("No spool is chosen. Click the spool to locate first.", MessageType.Warning);
         }
 
         private void btnPreviewSpools_Click(object sender, RoutedEventArgs e)
