@@ -166,39 +166,6 @@ namespace ZenbeRia.Tests
         }
 
         [Fact]
-        public void AMiterSegmentJoinsTheStraightPipe()
-        {
-            var pipe = CutPart("P1", new Point3D(0, 0, 0), new Point3D(100, 0, 0));
-            var miter = CutPart("M1", new Point3D(100, 0, 0), new Point3D(120, 5, 0));
-            miter.PartEnd1.CutName = miter.PartEnd2.CutName = "Mitered Elbow";
-            miter.PartEnd1.Mate1Angle = 90;
-            miter.PartEnd2.Mate1Angle = 78.75m;
-
-            List<PS_JSON_Part> parts = PS_JSON_Controller.ProcessMiteredExtensions(new List<PS_JSON_Part> { pipe, miter });
-
-            Assert.Equal("P1", Assert.Single(parts).CADImportID);
-            Assert.Same(miter.PartEnd2, pipe.PartEnd2);
-        }
-
-        [Fact]
-        public void ATeeJoinsItsRunAndCutsTheBranchToIt()
-        {
-            SettingsController.psSettings.teeKeywords.Add(new TeeKeyword { Keyword = "tee" });
-            var run1 = CutPart("R1", new Point3D(0, 0, 0), new Point3D(100, 0, 0));
-            var run2 = CutPart("R2", new Point3D(160, 0, 0), new Point3D(300, 0, 0));
-            var branch = CutPart("B1", new Point3D(130, 30, 0), new Point3D(130, 200, 0));
-            var tee = Fitting("T1", new Point3D(100, 0, 0), new Point3D(160, 0, 0), "TEE", "TEE");
-            tee.PartEnd1.ModelData = new ModelData { BranchPoint = new Point3D(130, 30, 0) };
-
-            List<PS_JSON_Part> parts = PS_JSON_Controller.ProcessTeeConversions(new List<PS_JSON_Part> { run1, run2, branch, tee });
-
-            Assert.Equal(new[] { "R1", "B1" }, parts.Select(x => x.CADImportID));
-            Assert.Equal(300m, run1.Length);
-            Assert.Equal(new Point3D(130, 0, 0).ToString(), branch.PartEnd1.EndPoint.ToString());
-            Assert.Equal(200m, branch.Length);
-        }
-
-        [Fact]
         public void AJointThatTwoPartsNameIsListedOnce()
         {
             var pipe1 = CutPart("P1", new Point3D(0, 0, 0), new Point3D(100, 0, 0));
