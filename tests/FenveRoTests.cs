@@ -18,7 +18,8 @@ namespace ZenbeRia.Tests
 
         public static JObject Seed(int tokenSeconds = 3600) => JObject.Parse(@"{ 'portal': {
             'appKey': 'portal-key', 'tokenSeconds': " + tokenSeconds + @",
-            'users': [ { 'user_id': 1, 'email': 'ann@example.com', 'password': 'secret', 'display_name': 'Ann' } ],
+            'users': [ { 'user_id': 1, 'email': 'ann@example.com', 'password': 'secret', 'display_name': 'Ann' },
+                       { 'user_id': 2, 'email': 'zoe@example.com', 'password': 'Zoë-Ça', 'display_name': 'Zoë' } ],
             'statuses': [ { 'status_id': 1, 'user_id': 1, 'status_name': 'Cut', 'cut': 1, 'complete': 0 },
                           { 'status_id': 2, 'user_id': 1, 'status_name': 'Done', 'cut': 1, 'complete': 1 },
                           { 'status_id': 3, 'user_id': 2, 'status_name': 'Other', 'cut': 0, 'complete': 0 } ],
@@ -61,6 +62,8 @@ namespace ZenbeRia.Tests
             CloudController.ClearCredentials(out message);
             Assert.Equal("Logged out", message);
             Assert.Equal(string.Empty, CloudController.token);
+
+            Assert.True(CloudController.CheckCredentials("zoe@example.com", "Zoë-Ça", out message), message);
         }
 
         [Fact]
@@ -102,7 +105,7 @@ namespace ZenbeRia.Tests
         [Fact]
         public void ProjectsAreCreatedListedAndCheckedForDuplicates()
         {
-            string name = "Plant " + Guid.NewGuid().ToString("N");
+            string name = "Usine Crème " + Guid.NewGuid().ToString("N");
             CloudNewProjectResponse created = CloudController.CreateProject(1, Email, Password, AppKey, name, "Dock 4");
             Assert.True(created.data.project_id > 0);
 
@@ -191,6 +194,37 @@ namespace ZenbeRia.Tests
             var assigned = CloudController.GetAssignedProjectParts(projectId, 4, Email, Password, AppKey, "device-7", out message);
             Assert.Equal(new[] { "P3", "P7" }, assigned.Select(x => x.CADImportID).OrderBy(x => x));
             Assert.Empty(CloudController.GetAssignedProjectParts(projectId, 4, Email, Password, AppKey, "another-device", out message));
+        }
+
+        [Fact]
+        public void AChunkOrAFileThatFailsFailsTheUpload()
+        {
+            int partCalls = 0, fileCalls = 0;
+            using (var server = new ScriptedServer(request =>
+            {
+                string path = request.Url.AbsolutePath;
+                if (path.EndsWith("/token/get.php")) // a token whose payload holds a '-'
+                    return (200, "{ 'message': 'Successful Login', 'jwt': 'h.eyJleHAiOjIwMDAwMDAwMDAsIm5hbWUiOiJ-fn4ifQ.s' }");
+                if (path.EndsWith("/cutfile/create.php"))
+                    return (200, "{ 'message': 'Cut file created.', 'cutfile': { 'cutfile_id': 7 } }");
+                if (path.EndsWith("/projectpart/create.php"))
+                    return ++partCalls <= 3 ? (500, "{}") : (200, "{ 'message': 'Project parts created.', 'project_parts': [] }");
+                return ++fileCalls == 2 ? (200, "{ 'message': 'The file is too large.' }") : (200, "{ 'message': 'Project file created.', 'project_files': [] }");
+            }))
+            {
+                Paths.RootAPI = server.Root;
+                var parts = Enumerable.Range(1, 150).Select(i => new CloudProjectPart { CADImportID = "P" + i, part_type = "CUT", part_data = "{}" }).ToList();
+                var cutFile = new CloudCutFile { user_id = 1, project_id = 3, cutfile_name = "Spools A", partcount = parts.Count, filedata = "data" };
+
+                Assert.False(CloudController.SendCutFile(cutFile, Email, Password, AppKey, parts, false, new FileInfo[0], out string message, out int cutfileId));
+                Assert.Equal("Error creating project parts.", message);
+
+                string folder = TestEnvironment.NewFolder("files");
+                var files = new[] { "SPOOL-1.pdf", "SPOOL-2.pdf" }.Select(x => Path.Combine(folder, x)).ToList();
+                files.ForEach(x => File.WriteAllText(x, "spool sheet"));
+                Assert.False(CloudController.SendCutFile(cutFile, Email, Password, AppKey, parts, true, files.Select(x => new FileInfo(x)).ToArray(), out message, out cutfileId));
+                Assert.Equal("The file is too large.", message);
+            }
         }
 
         [Fact]

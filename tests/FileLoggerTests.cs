@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using FileLogger;
+using Microsoft.Win32;
 using Xunit;
 
 namespace ZenbeRia.Tests
@@ -85,6 +87,47 @@ namespace ZenbeRia.Tests
                 Assert.Equal("test_2020-01-03_01-00-00.txt", archives[0]);
                 Assert.Contains("current", File.ReadAllText(Path.Combine(folder, archives[1])));
             }
+        }
+
+        [Fact]
+        public void TheRegistryLevelIsTakenAndReadAgain()
+        {
+            const string key = @"HKEY_CURRENT_USER\SOFTWARE\ZenbeRia";
+            Registry.SetValue(key, "TraceLog", "ERROR");
+            try
+            {
+                using (FileLog log = NewLog())
+                {
+                    Assert.Equal(FileLog.LoggingLevel.ERROR, log.LogLevel);
+                    Registry.SetValue(key, "TraceLog", "WARN");
+                    log.Flush();
+                    Assert.Equal(FileLog.LoggingLevel.WARN, log.LogLevel);
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ZenbeRia", true).DeleteValue("TraceLog", false);
+            }
+        }
+
+        [Fact]
+        public void TheQueueIsServicedAfterAFailedWriteAndFlushedOnDispose()
+        {
+            FileLog log = NewLog();
+            log.LogLevel = FileLog.LoggingLevel.INFO;
+            Directory.CreateDirectory(log.FileName);
+            log.Info("not written");
+            Thread.Sleep(2000);
+            Directory.Delete(log.FileName);
+
+            log.Info("written by the timer");
+            for (int i = 0; i < 50 && !File.Exists(log.FileName); i++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(log.FileName));
+
+            log.Info("written on dispose");
+            log.Dispose();
+            Assert.Contains("written on dispose", File.ReadAllText(log.FileName));
         }
 
         [Fact]

@@ -63,11 +63,14 @@ namespace ZenbeRia.Tests
             var part = Pipe(enum_Units.Inches);
             part.PartEnd1.RootGap = 0.125m;
             part.Cuts.Add(part.PartEnd1);
+            Assert.Equal(50m, part.Length);
 
             part.ConvertToUnits(enum_Units.mm);
             Assert.Equal(enum_Units.mm, part.Units);
             Assert.Equal(60.325m, part.OuterDiameter);
             Assert.Equal(3.175m, part.Cuts[0].RootGap);
+            Assert.Equal(1270m, part.Length);
+            Assert.Equal(1016, part.PartEnd2.EndPoint.Y, 6);
 
             part.ConvertToUnits(enum_Units.inch);
             Assert.Equal(2.375m, Math.Round(part.OuterDiameter, 6));
@@ -125,6 +128,11 @@ namespace ZenbeRia.Tests
             from.CopyObj(to);
             Assert.Equal("", to.Name);
             Assert.Null(to.Diameter);
+
+            var cut = new PS_JSON_Cut();
+            new PS_JSON_Cut { CutName = "Hole 1", YStart = 2m }.CopyObj(cut);
+            Assert.Equal("Hole 1", cut.CutName);
+            Assert.Equal(2m, cut.YStart);
         }
     }
 }

@@ -3,7 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -98,5 +100,44 @@ namespace ZenbeRia.Tests
             }
             process.Dispose();
         }
+    }
+
+    /// <summary>
+    /// A loopback server that answers each request as the test says: for failures the stand-in
+    /// never makes, such as a page that fails once.
+    /// </summary>
+    public sealed class ScriptedServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public string Root { get; }
+
+        public ScriptedServer(Func<HttpListenerRequest, (int Status, string Body)> answer)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Root = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            listener.Prefixes.Add(Root + "/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); }
+                    catch (Exception) { return; }
+                    new StreamReader(context.Request.InputStream).ReadToEnd();
+                    var (status, body) = answer(context.Request);
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose() => listener.Close();
     }
 }

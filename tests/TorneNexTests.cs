@@ -71,6 +71,31 @@ namespace ZenbeRia.Tests
             Assert.Equal(new[] { "m1", "m3", "m4" }, StratusController.GetStratusFieldOrderzModels(Key, AppId).Select(x => x.id));
             Assert.Equal(new[] { "k1", "k2", "k3" }, StratusController.GetStratusPackages(Key, AppId, "m1", "?disabletotal=true").Select(x => x.id));
             Assert.Equal(new[] { "k1", "k4" }, StratusController.GetStratusPackages(Key, AppId, "?where=name%3D%3D%22Spools%20A%22").Select(x => x.id));
+            Assert.Equal(new[] { "k1", "k2", "k3" }, StratusController.GetStratusPackages(Key, AppId, "m1", "").Select(x => x.id));
+            Assert.Equal(new[] { "k1", "k2", "k3", "k4" }, StratusController.GetStratusPackages(Key, AppId).Select(x => x.id).Take(4));
+        }
+
+        [Fact]
+        public void APageThatFailsIsAskedForAgainAndOneThatNeverComesFailsTheList()
+        {
+            int calls = 0;
+            using (var server = new ScriptedServer(request =>
+            {
+                calls++;
+                if (request.QueryString["page"] == "0")
+                    return (200, "{ 'data': [ { 'id': 'p1' } ], 'links': { 'next': 'page 1' } }");
+                return calls == 2 ? (500, "{}") : (200, "{ 'data': [ { 'id': 'p2' } ], 'links': {} }");
+            }))
+            {
+                Paths.RootAPI = server.Root;
+                Assert.Equal(new[] { "p1", "p2" }, StratusController.GetStratusProjects(Key, AppId).Select(x => x.id));
+            }
+            using (var server = new ScriptedServer(request => request.QueryString["page"] == "0"
+                ? (200, "{ 'data': [ { 'id': 'm1' } ], 'links': { 'next': 'page 1' } }") : (500, "{}")))
+            {
+                Paths.RootAPI = server.Root;
+                Assert.Null(StratusController.GetStratusModels(Key, AppId, "p1"));
+            }
         }
 
         [Fact]

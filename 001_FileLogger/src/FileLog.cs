@@ -138,6 +138,7 @@ namespace FileLogger
             this.FileName = fileName; // check path name, SetLogsFolder
             _isTraceLogWrapped = fileName == LogValues.Paths.TraceLog_FileName;
             getLogSettings();
+            this.UseRegistrySettings = true; // the FileName setter above turned it off
 
             _serviceQueueTimer = new System.Timers.Timer();
             _serviceQueueTimer.AutoReset = false; // so that we can restart after the service
@@ -250,6 +251,7 @@ namespace FileLogger
 
                 _serviceQueueTimer.Stop();
                 _serviceQueueTimer.Dispose();
+                Flush();
             }
         }
 
@@ -328,11 +330,11 @@ namespace FileLogger
 
         private void getLogSettings()
         {
+            // The field, not the property: the property's setter turns registry use off.
             if (Enum.TryParse(LogValues.Registry.TraceLogLevel.ToUpper(), out LoggingLevel currLogLevel))
-                this.LogLevel = currLogLevel;
+                _logLevel = currLogLevel;
             else
-                this.LogLevel = LoggingLevel.DETAIL;
-            this.LogLevel = LoggingLevel.DEBUG;
+                _logLevel = LoggingLevel.DETAIL;
 
             var logFileName = LogValues.Registry.TraceLogFile;
             if (!string.IsNullOrWhiteSpace(logFileName))
@@ -375,23 +377,30 @@ namespace FileLogger
 
         private void serviceMessageQueue(bool updateStateNow = false)
         {
-            if (updateStateNow || (_checkStateInCount > 9))
+            try
             {
-                processLogRetentionPolicy();
-                if (this.UseRegistrySettings)
-                    getLogSettings();
-                _checkStateInCount = 0;
-            }
-            else
-                _checkStateInCount++;
+                if (updateStateNow || (_checkStateInCount > 9))
+                {
+                    processLogRetentionPolicy();
+                    if (this.UseRegistrySettings)
+                        getLogSettings();
+                    _checkStateInCount = 0;
+                }
+                else
+                    _checkStateInCount++;
 
-            while (_messageQueue.TryDequeue(out MessageItem messageItem))
+                while (_messageQueue.TryDequeue(out MessageItem messageItem))
+                {
+                    if (Enabled)
+                        log(formatMessage(messageItem));
+                }
+            }
+            finally
             {
-                if (Enabled)
-                    log(formatMessage(messageItem));
+                // restarted after a failed service too, or logging would stop for good
+                if (!_isDisposed)
+                    _serviceQueueTimer.Start();
             }
-
-            _serviceQueueTimer.Start();
         }
 
         private void debuggerLog(LoggingLevel level, string message)
@@ -404,7 +413,8 @@ namespace FileLogger
             try
             {
                 initializeLogger();
-                File.AppendAllText(_filePath, message, Encoding.Unicode);
+                lock (_processPoliciesLock) // Flush and the timer's task may write at once
+                    File.AppendAllText(_filePath, message, Encoding.Unicode);
             }
             catch (IOException)
             {

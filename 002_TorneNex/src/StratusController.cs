@@ -90,22 +90,29 @@ namespace TorneNex
 
                 #region make request API Call with Retry
 
-                Task.Run(async () =>
+                // a page is asked for again when it fails, as the other calls do
+                for (int i = 1; i < maxRetries && response.data == null; i++)
                 {
-                    var responseFromApi = await ApiRequestHelper.GetRequest<StratusProjectResponse>(string.Format("{0}?page={1}&disabletotal=true", Paths.valrelioAPI_project, pageNum), headers: webHeaderCollection);
-                    if (responseFromApi.Result != null)
+                    Task.Run(async () =>
                     {
-                        //if null, initialize
-                        response = responseFromApi.Result;
-                        if (apiResponse == null)
-                            apiResponse = new List<StratusProject>();
+                        var responseFromApi = await ApiRequestHelper.GetRequest<StratusProjectResponse>(string.Format("{0}?page={1}&disabletotal=true", Paths.valrelioAPI_project, pageNum), headers: webHeaderCollection);
+                        if (responseFromApi.Result != null)
+                        {
+                            //if null, initialize
+                            response = responseFromApi.Result;
+                            if (apiResponse == null)
+                                apiResponse = new List<StratusProject>();
 
-                        //then you can addRange
-                        apiResponse.AddRange(responseFromApi.Result.data);
-                    }
-                }).Wait();
+                            //then you can addRange
+                            apiResponse.AddRange(responseFromApi.Result.data);
+                        }
+                    }).Wait();
+                }
 
                 #endregion
+
+                if (response.data == null)
+                    return null; // a page that never came: the list is not whole
 
                 if (response.links == null || string.IsNullOrEmpty(response.links.next))
                     break;
@@ -146,23 +153,30 @@ namespace TorneNex
 
                 #region make request API Call with Retry
                 
-                Task.Run(async () =>
+                // a page is asked for again when it fails, as the other calls do
+                for (int i = 1; i < maxRetries && response.data == null; i++)
                 {
-                    var responseFromApi = await ApiRequestHelper.GetRequest<StratusModelResponse>(string.Format("{0}{1}&page={2}&disabletotal=true", Paths.valrelioAPI_model, whereClause, pageNum), headers: webHeaderCollection);
-                    if (responseFromApi.Result != null)
+                    Task.Run(async () =>
                     {
-                        //if null, initialize
-                        response = responseFromApi.Result;
-                        if (apiResponse == null)
-                            apiResponse = new List<StratusModel>();
+                        var responseFromApi = await ApiRequestHelper.GetRequest<StratusModelResponse>(string.Format("{0}{1}&page={2}&disabletotal=true", Paths.valrelioAPI_model, whereClause, pageNum), headers: webHeaderCollection);
+                        if (responseFromApi.Result != null)
+                        {
+                            //if null, initialize
+                            response = responseFromApi.Result;
+                            if (apiResponse == null)
+                                apiResponse = new List<StratusModel>();
 
-                        //then you can addRange
-                        apiResponse.AddRange(responseFromApi.Result.data);
-                    }
-                }).Wait();
+                            //then you can addRange
+                            apiResponse.AddRange(responseFromApi.Result.data);
+                        }
+                    }).Wait();
+                }
 
                 #endregion
 
+
+                if (response.data == null)
+                    return null; // a page that never came: the list is not whole
 
                 if (response.links == null || string.IsNullOrEmpty(response.links.next))
                     break;
@@ -201,23 +215,30 @@ namespace TorneNex
 
                 #region make request API Call with Retry
 
-                Task.Run(async () =>
+                // a page is asked for again when it fails, as the other calls do
+                for (int i = 1; i < maxRetries && response.data == null; i++)
                 {
-                    var responseFromApi = await ApiRequestHelper.GetRequest<StratusModelResponse>(string.Format("{0}{1}&page={2}&disabletotal=true", Paths.valrelioAPI_model, whereClause, pageNum), headers: webHeaderCollection);
-                    if (responseFromApi.Result != null)
+                    Task.Run(async () =>
                     {
-                        //if null, initialize
-                        response = responseFromApi.Result;
-                        if (apiResponse == null)
-                            apiResponse = new List<StratusModel>();
+                        var responseFromApi = await ApiRequestHelper.GetRequest<StratusModelResponse>(string.Format("{0}{1}&page={2}&disabletotal=true", Paths.valrelioAPI_model, whereClause, pageNum), headers: webHeaderCollection);
+                        if (responseFromApi.Result != null)
+                        {
+                            //if null, initialize
+                            response = responseFromApi.Result;
+                            if (apiResponse == null)
+                                apiResponse = new List<StratusModel>();
 
-                        //then you can addRange
-                        apiResponse.AddRange(responseFromApi.Result.data);
-                    }
-                }).Wait();
+                            //then you can addRange
+                            apiResponse.AddRange(responseFromApi.Result.data);
+                        }
+                    }).Wait();
+                }
 
                 #endregion
 
+
+                if (response.data == null)
+                    return null; // a page that never came: the list is not whole
 
                 if (response.links == null || string.IsNullOrEmpty(response.links.next))
                     break;
@@ -254,23 +275,30 @@ namespace TorneNex
 
                 #region make request API Call with Retry
 
-                Task.Run(async () =>
+                // a page is asked for again when it fails, as the other calls do
+                for (int i = 1; i < maxRetries && response.data == null; i++)
                 {
-                    var responseFromApi = await ApiRequestHelper.GetRequest<StratusPackageResponse>(string.Format("{0}/{1}/packages{2}&page={3}&disabletotal=true", Paths.valrelioAPI_model, modelId, whereClause, pageNum), headers: webHeaderCollection);
-                    if (responseFromApi.Result != null)
+                    Task.Run(async () =>
                     {
-                        //if null, initialize
-                        response = responseFromApi.Result;
-                        if (apiResponse == null)
-                            apiResponse = new List<StratusPackage>();
+                        var responseFromApi = await ApiRequestHelper.GetRequest<StratusPackageResponse>(string.Format("{0}/{1}/packages{2}page={3}&disabletotal=true", Paths.valrelioAPI_model, modelId, string.IsNullOrEmpty(whereClause) ? "?" : whereClause + "&", pageNum), headers: webHeaderCollection);
+                        if (responseFromApi.Result != null)
+                        {
+                            //if null, initialize
+                            response = responseFromApi.Result;
+                            if (apiResponse == null)
+                                apiResponse = new List<StratusPackage>();
 
-                        //then you can addRange
-                        apiResponse.AddRange(responseFromApi.Result.data);
-                    }
-                }).Wait();
+                            //then you can addRange
+                            apiResponse.AddRange(responseFromApi.Result.data);
+                        }
+                    }).Wait();
+                }
 
                 #endregion
 
+
+                if (response.data == null)
+                    return null; // a page that never came: the list is not whole
 
                 if (response.links == null || string.IsNullOrEmpty(response.links.next))
                     break;
@@ -307,24 +335,31 @@ namespace TorneNex
 
                 #region make request API Call with Retry
 
-                Task.Run(async () =>
+                // a page is asked for again when it fails, as the other calls do
+                for (int i = 1; i < maxRetries && response.data == null; i++)
                 {
-                    var responseFromApi = await ApiRequestHelper.GetRequest<StratusPackageResponse>(string.Format("{0}{1}&page={2}&disabletotal=true"
-                        , Paths.valrelioAPI_package, whereClause, pageNum)
-                        , headers: webHeaderCollection);
-                    if (responseFromApi.Result != null)
+                    Task.Run(async () =>
                     {
-                        //if null, initialize
-                        response = responseFromApi.Result;
-                        if (apiResponse == null)
-                            apiResponse = new List<StratusPackage>();
+                        var responseFromApi = await ApiRequestHelper.GetRequest<StratusPackageResponse>(string.Format("{0}{1}page={2}&disabletotal=true"
+                            , Paths.valrelioAPI_package, string.IsNullOrEmpty(whereClause) ? "?" : whereClause + "&", pageNum)
+                            , headers: webHeaderCollection);
+                        if (responseFromApi.Result != null)
+                        {
+                            //if null, initialize
+                            response = responseFromApi.Result;
+                            if (apiResponse == null)
+                                apiResponse = new List<StratusPackage>();
 
-                        //then you can addRange
-                        apiResponse.AddRange(responseFromApi.Result.data);
-                    }
-                }).Wait();
+                            //then you can addRange
+                            apiResponse.AddRange(responseFromApi.Result.data);
+                        }
+                    }).Wait();
+                }
 
                 #endregion
+
+                if (response.data == null)
+                    return null; // a page that never came: the list is not whole
 
                 if (response.links == null || string.IsNullOrEmpty(response.links.next))
                     break;

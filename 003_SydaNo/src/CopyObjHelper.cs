@@ -26,6 +26,10 @@ namespace SydaNo
             //Build a copy of the whole object
             foreach (var member in members)
             {
+                // A property without a setter (a computed or static one) is not copied.
+                if (!member.Prop.CanWrite)
+                    continue;
+
                 // Do we want to skip null or blank?
                 // If string value is blank or it's not a string and it's null then leave the value in the 
                 // receiving record as is

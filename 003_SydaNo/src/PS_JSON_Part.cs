@@ -230,6 +230,9 @@ namespace SydaNo
             // do conversions ;
             OuterDiameter = convertTo(OuterDiameter);
             WallThickness = convertTo(WallThickness);
+            _length = convertTo(_length);
+            PartEnd1.EndPoint = (Point3D)((Vector3D)PartEnd1.EndPoint * (double)convertTo(1m));
+            PartEnd2.EndPoint = (Point3D)((Vector3D)PartEnd2.EndPoint * (double)convertTo(1m));
 
             foreach (PS_JSON_Cut cut in Cuts)
             {

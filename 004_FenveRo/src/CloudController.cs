@@ -311,7 +311,7 @@ namespace FenveRo
                     return (CloudProjectPart)null;
             }
             CloudProjectPartResponse projectPartResponse = new CloudProjectPartResponse();
-            string postData = "?&item_code=" + itemCode;
+            string postData = "?&item_code=" + Uri.EscapeDataString(itemCode);
             for (int index = 1; index < CloudController.maxRetries; ++index)
             {
                 WebHeaderCollection webHeaderCollection = CloudController.GenerateHeaders(appKey);
@@ -635,12 +635,18 @@ namespace FenveRo
                     if (success)
                         break;
                 }
+                if (!success)
+                {
+                    // a chunk that never went up: the parts are not all there
+                    message = string.IsNullOrEmpty(cloudProjectPartResponse.message) ? "Error creating project parts." : cloudProjectPartResponse.message;
+                    return false;
+                }
             }
             if (captureImages && ((IEnumerable<FileInfo>)files).Any<FileInfo>())
             {
-                success = false;
                 for (int index = 0; index < ((IList<FileInfo>)files).Count<FileInfo>(); ++index)
                 {
+                    success = false;
                     FileInfo file = files[index];
                     CloudProjectFile cpf = new CloudProjectFile();
                     cpf.user_id = new int?(ccf.user_id.Value);
@@ -667,7 +673,10 @@ namespace FenveRo
                         message = cloudProjectFileResponse.message;
                     }
                     if (!success)
+                    {
+                        message = string.IsNullOrEmpty(cloudProjectFileResponse.message) ? "Error uploading project files." : cloudProjectFileResponse.message;
                         break;
+                    }
                 }
             }
             return success;

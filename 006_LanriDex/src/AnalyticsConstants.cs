@@ -46,8 +46,8 @@ namespace LanriDex
         internal const string PopulateSpools = "Populate Spools";
         internal const string PreviewSelection = "Preview Selection";
         internal const string PreviewSpools = "Preview Spools";
-        internal const string PartnerPreviewSelection = "Preview Selection";
-        internal const string PartnerPreviewSpools = "Preview Spools";
+        internal const string PartnerPreviewSelection = "Partner Preview Selection";
+        internal const string PartnerPreviewSpools = "Partner Preview Spools";
         internal const string UploadToZenbeRiaCloud = "Upload to ZenbeRia Cloud";
         internal const string ShowZenbeRiaCloudProjectSummary = "Show ZenbeRia Cloud Project Summary";
         internal const string SoftwareUpdateOpened = "Software Update Dialog Opened";

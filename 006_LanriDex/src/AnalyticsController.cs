@@ -27,12 +27,12 @@ namespace LanriDex
         {
             try
             {
-                var httpClient = new HttpClient();
-
-                var externalIpString = (await httpClient.GetStringAsync(ExternalIpAPI))
-                    .Replace("\\r\\n", "")
-                    .Replace("\\n", "")
-                    .Trim();
+                string externalIpString;
+                using (var httpClient = new HttpClient())
+                    externalIpString = (await httpClient.GetStringAsync(ExternalIpAPI))
+                        .Replace("\\r\\n", "")
+                        .Replace("\\n", "")
+                        .Trim();
 
                 if (!IPAddress.TryParse(externalIpString, out IPAddress ipAddress))
                 {
@@ -84,17 +84,14 @@ namespace LanriDex
                 request.Timeout = 10 * 1000;
                 request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(GetUserName() + ":" + GetPassword()));
 
-                var stream = request.GetRequestStream();
-                stream.Write(data, 0, data.Length);
-                stream.Close();
+                using (var stream = request.GetRequestStream())
+                    stream.Write(data, 0, data.Length);
 
-                var response = request.GetResponse();
-
-                var responseStream = response.GetResponseStream();
-                var reader = new StreamReader(responseStream);
-                var returnValue = reader.ReadToEnd();
-                reader.Close();
-                responseStream.Close();
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var returnValue = reader.ReadToEnd();
+                }
             }
             catch (Exception ex)
             {

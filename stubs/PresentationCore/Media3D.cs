@@ -19,6 +19,7 @@ namespace System.Windows.Media.Media3D
         public static Vector3D operator -(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3D operator +(Point3D p, Vector3D v) => new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3D operator -(Point3D p, Vector3D v) => new Point3D(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
+        public static explicit operator Vector3D(Point3D p) => new Vector3D(p.X, p.Y, p.Z);
 
         public override string ToString() => Xyz.Format(X, Y, Z);
 
@@ -53,6 +54,7 @@ namespace System.Windows.Media.Media3D
         }
 
         public static Vector3D operator *(Vector3D v, double s) => new Vector3D(v.X * s, v.Y * s, v.Z * s);
+        public static explicit operator Point3D(Vector3D v) => new Point3D(v.X, v.Y, v.Z);
 
         public override string ToString() => Xyz.Format(X, Y, Z);
 

@@ -24,7 +24,7 @@ namespace FenveRo.Helpers
         /// <summary>
         /// The default Accept type for requests.
         /// </summary>
-        private const string Accept = "Accept=text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
+        private const string Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
         
         /// <summary>
         /// The default timeout for web requests in seconds.
@@ -51,12 +51,11 @@ namespace FenveRo.Helpers
             request.ContentType = JSONContentType;
             request.Accept = Accept;
 
-            var data = System.Text.Encoding.ASCII.GetBytes(requestBody);
+            var data = System.Text.Encoding.UTF8.GetBytes(requestBody);
 
             request.ContentLength = data.Length;
-            var stream = request.GetRequestStream();
-            await stream.WriteAsync(data, 0, data.Length);
-            stream.Close();
+            using (var stream = request.GetRequestStream())
+                await stream.WriteAsync(data, 0, data.Length);
             try
             {
                 using (var response = request.GetResponse())
@@ -88,8 +87,8 @@ namespace FenveRo.Helpers
                 if (!(ex.Response is HttpWebResponse))
                     return response;
 
-                var result = ex.Response as HttpWebResponse;
-                response.Status = result.StatusCode;
+                using (var result = ex.Response as HttpWebResponse)
+                    response.Status = result.StatusCode;
 
                 return response;
             }
@@ -142,7 +141,7 @@ namespace FenveRo.Helpers
                             fileContent.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/pdf");
                             break;
                     }
-                    formData.Add(new System.Net.Http.StreamContent(new System.IO.MemoryStream(fileBytes)), "file", System.IO.Path.GetFileName(filePath));
+                    formData.Add(fileContent, "file", System.IO.Path.GetFileName(filePath));
 
                     using (var response = await client.PostAsync(endpoint, formData))
                     {
@@ -179,12 +178,11 @@ namespace FenveRo.Helpers
             request.ContentType = JSONContentType;
             request.Accept = Accept;
 
-            var data = System.Text.Encoding.ASCII.GetBytes(requestBody);
+            var data = System.Text.Encoding.UTF8.GetBytes(requestBody);
 
             request.ContentLength = data.Length;
-            var stream = request.GetRequestStream();
-            await stream.WriteAsync(data, 0, data.Length);
-            stream.Close();
+            using (var stream = request.GetRequestStream())
+                await stream.WriteAsync(data, 0, data.Length);
             try
             {
                 using (var response = request.GetResponse())
@@ -216,8 +214,8 @@ namespace FenveRo.Helpers
                 if (!(ex.Response is HttpWebResponse))
                     return response;
 
-                var result = ex.Response as HttpWebResponse;
-                response.Status = result.StatusCode;
+                using (var result = ex.Response as HttpWebResponse)
+                    response.Status = result.StatusCode;
 
                 return response;
             }
@@ -243,12 +241,11 @@ namespace FenveRo.Helpers
             request.ContentType = JSONContentType;
             request.Accept = Accept;
 
-            var data = System.Text.Encoding.ASCII.GetBytes(requestBody);
+            var data = System.Text.Encoding.UTF8.GetBytes(requestBody);
 
             request.ContentLength = data.Length;
-            var stream = request.GetRequestStream();
-            await stream.WriteAsync(data, 0, data.Length);
-            stream.Close();
+            using (var stream = request.GetRequestStream())
+                await stream.WriteAsync(data, 0, data.Length);
             try
             {
                 using (var response = request.GetResponse())
@@ -278,8 +275,8 @@ namespace FenveRo.Helpers
                 if (!(ex.Response is HttpWebResponse))
                     return response;
 
-                var result = ex.Response as HttpWebResponse;
-                response.Status = result.StatusCode;
+                using (var result = ex.Response as HttpWebResponse)
+                    response.Status = result.StatusCode;
 
                 return response;
             }
@@ -305,12 +302,11 @@ namespace FenveRo.Helpers
             request.ContentType = JSONContentType;
             request.Accept = Accept;
 
-            var data = System.Text.Encoding.ASCII.GetBytes(requestBody);
+            var data = System.Text.Encoding.UTF8.GetBytes(requestBody);
 
             request.ContentLength = data.Length;
-            var stream = request.GetRequestStream();
-            await stream.WriteAsync(data, 0, data.Length);
-            stream.Close();
+            using (var stream = request.GetRequestStream())
+                await stream.WriteAsync(data, 0, data.Length);
             try
             {
                 using (var response = request.GetResponse())
@@ -342,8 +338,8 @@ namespace FenveRo.Helpers
                 if (!(ex.Response is HttpWebResponse))
                     return response;
 
-                var result = ex.Response as HttpWebResponse;
-                response.Status = result.StatusCode;
+                using (var result = ex.Response as HttpWebResponse)
+                    response.Status = result.StatusCode;
 
                 return response;
             }
@@ -399,8 +395,8 @@ namespace FenveRo.Helpers
                 if (!(ex.Response is HttpWebResponse))
                     return response;
 
-                var result = ex.Response as HttpWebResponse;
-                response.Status = result.StatusCode;
+                using (var result = ex.Response as HttpWebResponse)
+                    response.Status = result.StatusCode;
 
                 return response;
             }

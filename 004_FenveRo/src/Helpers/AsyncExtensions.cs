@@ -20,7 +20,7 @@ namespace FenveRo.Helpers
         {
             return Task.Factory.StartNew(() =>
             {
-                if (task.Wait((int)timeout.TotalMilliseconds)) return task.Result;
+                if (Task.WaitAny(new Task[] { task }, (int)timeout.TotalMilliseconds) == 0) return task.GetAwaiter().GetResult();
                 throw new WebException("The operation has timed out", WebExceptionStatus.Timeout);
             });
         }

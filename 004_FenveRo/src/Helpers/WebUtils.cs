@@ -89,7 +89,7 @@ namespace FenveRo.Helpers
         static WebHeaderCollection GenerateBasicAuthHeader(string email, string password)
         {
             WebHeaderCollection headers = new WebHeaderCollection();
-            string authInfo = System.Convert.ToBase64String(Encoding.ASCII.GetBytes(email + ":" + password));
+            string authInfo = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(email + ":" + password));
             headers.Add("Authorization", "Basic " + authInfo);
 
             return headers;

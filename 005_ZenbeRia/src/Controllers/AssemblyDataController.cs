@@ -1,4 +1,5 @@
 using ZenbeRia.Models;
+using FileLogger;
 using Tekla.Structures;
 using Tekla.Structures.Model;
 using System;
@@ -56,7 +57,10 @@ namespace ZenbeRia.Controllers
                             });
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        TraceLog.Error("Error in PopulateAssemblies: " + ex.Message, ex);
+                    }
                 }
             });
         }

@@ -175,12 +175,15 @@ namespace ZenbeRia.Controllers
                     {
                         foreach (DictionaryEntry de in reportProperties)
                         {
-                            properties.Add(new ZenbeRia.Models.PropertyValue() { ObjectId = id, Property = prefix + de.Key.ToString(), Value = de.Value.ToString() });
+                            properties.Add(new ZenbeRia.Models.PropertyValue() { ObjectId = id, Property = prefix + de.Key.ToString(), Value = Convert.ToString(de.Value) });
                         }
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                TraceLog.Error("Error in GetReportProperties: " + ex.Message, ex);
+            }
 
             return properties;
         }

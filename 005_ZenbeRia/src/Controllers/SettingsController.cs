@@ -72,23 +72,24 @@ namespace ZenbeRia.Controllers
                 string[] lines = new string[1];
                 int i = 0;
                 string line;
-                System.IO.StreamReader file = new System.IO.StreamReader(LocalPaths.psDocuments + "\\Settings.txt");
-
-                while ((line = file.ReadLine()) != null)
+                using (System.IO.StreamReader file = new System.IO.StreamReader(LocalPaths.psDocuments + "\\Settings.txt"))
                 {
-                    lines[i] = line;
-                    i++;
-                }
-
-                if (!string.IsNullOrEmpty(lines[0]))
-                {
-                    psSettings = JsonConvert.DeserializeObject<PSSettings>(lines[0]);
-                    if (!string.IsNullOrEmpty(psSettings.cloudPassword))
+                    while ((line = file.ReadLine()) != null)
                     {
-                        psSettings.cloudPassword = APEXController.DecryptString(psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey(), SettingsController.GetPSConnectEncryptionSalt());
+                        lines[i] = line;
+                        i++;
                     }
+
+                    if (!string.IsNullOrEmpty(lines[0]))
+                    {
+                        psSettings = JsonConvert.DeserializeObject<PSSettings>(lines[0]);
+                        if (!string.IsNullOrEmpty(psSettings.cloudPassword))
+                        {
+                            psSettings.cloudPassword = APEXController.DecryptString(psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey(), SettingsController.GetPSConnectEncryptionSalt());
+                        }
+                    }
+                    file.Close();
                 }
-                file.Close();
 
                 SaveSettings();
             }
@@ -140,19 +141,20 @@ namespace ZenbeRia.Controllers
                     string[] lines = new string[1];
                     int i = 0;
                     string line;
-                    System.IO.StreamReader file = new System.IO.StreamReader(openFileDialog1.FileName);
-
-                    while ((line = file.ReadLine()) != null)
+                    using (System.IO.StreamReader file = new System.IO.StreamReader(openFileDialog1.FileName))
                     {
-                        lines[i] = line;
-                        i++;
-                    }
+                        while ((line = file.ReadLine()) != null)
+                        {
+                            lines[i] = line;
+                            i++;
+                        }
 
-                    if (!string.IsNullOrEmpty(lines[0]))
-                    {
-                        psSettings = JsonConvert.DeserializeObject<PSSettings>(lines[0]);
+                        if (!string.IsNullOrEmpty(lines[0]))
+                        {
+                            psSettings = JsonConvert.DeserializeObject<PSSettings>(lines[0]);
+                        }
+                        file.Close();
                     }
-                    file.Close();
                 }
                 catch { }
             }

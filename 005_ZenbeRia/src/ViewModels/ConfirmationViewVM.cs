@@ -201,7 +201,8 @@ namespace ZenbeRia.ViewModels
             }
             catch (Exception ex)
             {
-                TraceLog.Error(ex.InnerException.Message, ex.InnerException);
+                Exception logged = ex.InnerException ?? ex;
+                TraceLog.Error(logged.Message, logged);
             }
         }
     }

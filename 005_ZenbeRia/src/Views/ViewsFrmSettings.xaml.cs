@@ -116,7 +116,11 @@ namespace ZenbeRia.Views
             {
                 TraceLog.Info("Initializing Settings Dialog.");
 
-                DisplaySettings();
+                // DisplaySettings runs here up to its first await. A fault in that part is kept
+                // in the task, so it is rethrown for the catch below.
+                Task display = DisplaySettings();
+                if (display.IsFaulted)
+                    display.GetAwaiter().GetResult();
 
             }
             catch (Exception ex)
@@ -306,7 +310,9 @@ namespace ZenbeRia.Views
             cmbCloudProperty.ItemsSource = cloudList;
 
             // The filter grid and the strut-count grid share this list. The chosen string is what
-            // gets stored in each row's Operation.
+            // gets stored in each row's Operation. It is cleared first, as an import shows the
+            // settings again.
+            operationsList.Clear();
             operationsList.Add("Less Than");
             operationsList.Add("Greater Than");
             operationsList.Add("Equals");
@@ -319,6 +325,7 @@ namespace ZenbeRia.Views
             cmbStrutCountOperations.ItemsSource = operationsList;
 
 
+            standards.Clear();
             standards.Add("in");
             standards.Add("mm");
             cmbStandard.ItemsSource = standards;
@@ -507,7 +514,8 @@ namespace ZenbeRia.Views
             #region End Cut Conditions
 
             // dockScale is a fraction, the reverse of the display format: "125%" or "125" both
-            // become 1.25. Text that is not a number throws FormatException.
+            // become 1.25. Text that is not a number throws FormatException, which btnOK_Click
+            // shows.
             SettingsController.psSettings.dockScale = Convert.ToDouble(cmbScale.Text.Replace("%", ""), CultureInfo.InvariantCulture) / 100D;
 
             SettingsController.psSettings.colorTheme = ColorTheme;
@@ -617,7 +625,16 @@ namespace ZenbeRia.Views
       
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            this.SaveSettings();
+            try
+            {
+                this.SaveSettings();
+            }
+            catch (FormatException ex)
+            {
+                // A scale or length that is not a number keeps the dialog open to be corrected.
+                MessageBox.Show(ex.Message, "ZenbeRia Connect: Save Settings");
+                return;
+            }
 
             Close();
         }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -51,13 +52,15 @@ namespace ZenbeRia.Views
             }
         }
 
-        private void PopulateAccounts()
+        private async void PopulateAccounts()
         {
             TraceLog.Info("ZenbeRia Cloud: Populate Accounts " + SettingsController.psSettings.cloudEmail);
             accounts = new List<CloudAccount>();
             CloudAccountResponse accountResponse = new CloudAccountResponse();
             accountSpinner.Visibility = Visibility.Visible;
-            accountResponse = CloudController.GetAccounts(SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey());
+            // The call runs on a worker thread, so the spinner shows and the window stays responsive.
+            accountResponse = await Task.Run(() => CloudController.GetAccounts(SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey()))
+                ?? new CloudAccountResponse { message = "Unable to sign in to ZenbeRia Cloud." };
             accountSpinner.Visibility = Visibility.Hidden;
             TraceLog.Info("ZenbeRia Cloud: Populate Accounts Response " + SettingsController.psSettings.cloudEmail + ": " + accountResponse.message);
 
@@ -88,7 +91,7 @@ namespace ZenbeRia.Views
             }
         }
 
-        private void PopulateProjects()
+        private async void PopulateProjects()
         {
             TraceLog.Info("ZenbeRia Cloud: Populate Projects " + SettingsController.psSettings.cloudEmail);
             projects = new List<CloudProject>();
@@ -97,7 +100,8 @@ namespace ZenbeRia.Views
             CloudProjectResponse projectResponse = new CloudProjectResponse();
             projectSpinner.Visibility = Visibility.Visible;
 
-            projectResponse = CloudController.GetProjects(accountId, "project_id,project_name,project_location", SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey());
+            projectResponse = await Task.Run(() => CloudController.GetProjects(accountId, "project_id,project_name,project_location", SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, SettingsController.GetPSConnectEncryptionKey()))
+                ?? new CloudProjectResponse { message = "Unable to sign in to ZenbeRia Cloud." };
             projectSpinner.Visibility = Visibility.Hidden;
             TraceLog.Info("ZenbeRia Cloud: Populate Projects Response " + SettingsController.psSettings.cloudEmail + ": " + projectResponse.message);
 

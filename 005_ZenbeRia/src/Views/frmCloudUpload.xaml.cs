@@ -72,6 +72,8 @@ namespace ZenbeRia.Views
 
         private bool _ToolsEnabled = true;
 
+        private bool _partDataEscaped;
+
         #region Constructor
         public frmCloudUpload(string output, string filename, List<CloudProjectPart> cloudProjectParts, List<PS_JSON_Part> cloudProjectFiles,
             List<SeparatedCutList> separatedCutLists, string appKey)
@@ -165,7 +167,8 @@ namespace ZenbeRia.Views
             // control updates run on the UI thread again.
             await Task.Run(() =>
             {
-                accountResponse = CloudController.GetAccounts(SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, _appKey);
+                accountResponse = CloudController.GetAccounts(SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, _appKey)
+                    ?? new CloudAccountResponse { message = "Unable to sign in to ZenbeRia Cloud." };
             });
             accountSpinner.Visibility = Visibility.Hidden;
 
@@ -216,7 +219,8 @@ namespace ZenbeRia.Views
             projectSpinner.Visibility = Visibility.Visible;
             await Task.Run(() =>
             {
-                projectResponse = CloudController.GetProjects(accountId, "project_id,project_name,project_location", SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, _appKey);
+                projectResponse = CloudController.GetProjects(accountId, "project_id,project_name,project_location", SettingsController.psSettings.cloudEmail, SettingsController.psSettings.cloudPassword, _appKey)
+                    ?? new CloudProjectResponse { message = "Unable to sign in to ZenbeRia Cloud." };
             });
             projectSpinner.Visibility = Visibility.Hidden;
 
@@ -608,16 +612,21 @@ namespace ZenbeRia.Views
 
                     txtMessage.Text = "Uploading cutfile.";
 
-                    foreach (CloudProjectPart part in _cloudProjectParts)
+                    // This step changes the shared part objects themselves, not copies of them, so
+                    // it runs once: a second OK after a failed send must not escape them again.
+                    if (!_partDataEscaped)
                     {
-                        // Backslashes must be doubled before the quote escape below runs. If the
-                        // order were swapped, the backslash added in front of each quote would be
-                        // doubled too. For example, a\b becomes a\\b.
-                        part.part_data = part.part_data.Replace(@"\", @"\\");
-                        // A double quote that directly follows a fraction gets a backslash in
-                        // front of it, so 3/4" becomes 3/4\". Other quotes are left alone. This
-                        // step changes the shared part objects themselves, not copies of them.
-                        part.part_data = Regex.Replace(part.part_data, @"(\d+\/\d+)""", @"$1\""");
+                        foreach (CloudProjectPart part in _cloudProjectParts)
+                        {
+                            // Backslashes must be doubled before the quote escape below runs. If the
+                            // order were swapped, the backslash added in front of each quote would be
+                            // doubled too. For example, a\b becomes a\\b.
+                            part.part_data = part.part_data.Replace(@"\", @"\\");
+                            // A double quote that directly follows a fraction gets a backslash in
+                            // front of it, so 3/4" becomes 3/4\". Other quotes are left alone.
+                            part.part_data = Regex.Replace(part.part_data, @"(\d+\/\d+)""", @"$1\""");
+                        }
+                        _partDataEscaped = true;
                     }
 
                     CloudCutFile ccf = new CloudCutFile

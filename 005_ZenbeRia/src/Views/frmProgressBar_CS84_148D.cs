@@ -1,4 +1,5 @@
 using ZenbeRia.Controllers;
+using FileLogger;
 using System;
 using System.ComponentModel;
 using System.Net.NetworkInformation;
@@ -22,6 +23,8 @@ namespace ZenbeRia.Views
             BackgroundWorker _backgroundWorker = new BackgroundWorker();
             _backgroundWorker.DoWork += BackgroundWorker_DoWork;
             _backgroundWorker.ProgressChanged += BackgroundWorker_ProgressChanged;
+            _backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
+            Closing += (sender, e) => isCanceled = true; // closed from the title bar: the work stops too
             _backgroundWorker.WorkerReportsProgress = true;
 
             if (!_backgroundWorker.IsBusy)
@@ -51,7 +54,7 @@ namespace ZenbeRia.Views
                             {
                                 worker.ReportProgress((int)((((decimal)i + 1) / (decimal)max) * 100));
                                 System.Threading.Tasks.Task.Run(() => { PS_JSON_Controller.ProcessAssemblyElement(PS_JSON_Controller.selectedAssemblies[i]); })
-                           .Wait(5000);//max 5 seconds for each object                
+                           .Wait(); // each object is done before the next one starts
                                 this.Dispatcher.Invoke(() =>
                                 {                                
                                     txtMessage.Text = $"Processing {i + 1} of {max}";
@@ -76,7 +79,7 @@ namespace ZenbeRia.Views
                             {
                                 worker.ReportProgress((int)((((decimal)i + 1) / (decimal)max) * 100));
                                 System.Threading.Tasks.Task.Run(() => { PS_JSON_Controller.ProcessSelectedElement(PS_JSON_Controller.selectedElements[i]); })
-                           .Wait(5000);//max 5 seconds for each object                
+                           .Wait(); // each object is done before the next one starts
                                 this.Dispatcher.Invoke(() =>
                                 {                                
                                     txtMessage.Text = $"Processing {i + 1} of {max}";
@@ -95,6 +98,19 @@ namespace ZenbeRia.Views
                     this.DialogResult = true;
                     this.Close();                   
                 });
+        }
+
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // A failed object ends the work: its error is shown and the dialog closes. After the
+            // window was closed by the user, nothing is left to show.
+            if (e.Error != null && !isCanceled)
+            {
+                Exception error = e.Error.GetBaseException();
+                TraceLog.Error(error.Message, error);
+                MessageBox.Show(error.Message, "Create ZenbeRia Part");
+                this.DialogResult = false;
+            }
         }
 
         private void BackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)

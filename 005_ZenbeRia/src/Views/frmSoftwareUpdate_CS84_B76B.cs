@@ -90,6 +90,13 @@ namespace ZenbeRia.Views
             }
             else
             {
+                (sender as WebClient).Dispose();
+                if (e.Error != null)
+                {
+                    // a failed download is not offered for saving
+                    System.Windows.Forms.MessageBox.Show("There was an issue downloading the software update.");
+                    return;
+                }
                 try
                 {
                     this.Dispatcher.Invoke(new System.Action(() =>
