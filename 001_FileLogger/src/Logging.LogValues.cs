@@ -36,7 +36,7 @@ namespace FileLogger
                 {
                     string registryKey = _registryKey_ZenbeRia_User;
                     // If user doesn't have ZenbeRia value in Current User, use Local Machine value
-                    if (string.IsNullOrWhiteSpace(Convert.ToString(global::Microsoft.Win32.Registry.GetValue(registryKey, REGISTRY_PROPERTY_TRACELOG, null))))
+                    if (string.IsNullOrWhiteSpace(Convert.ToString(global::Microsoft.Win32.Registry.GetValue(registryKey + ReleaseSuffix, REGISTRY_PROPERTY_TRACELOG, null))))
                         registryKey = _registryKey_ZenbeRia;
                     return registryKey + ReleaseSuffix;
                 }
@@ -47,7 +47,7 @@ namespace FileLogger
                 {
                     string registryKey = _registryKey_ZenbeRia_User;
                     // If user doesn't have ZenbeRia value in Current User, use Local Machine value
-                    if (string.IsNullOrWhiteSpace(Convert.ToString(global::Microsoft.Win32.Registry.GetValue(registryKey, REGISTRY_PROPERTY_TRACELOG, null))))
+                    if (string.IsNullOrWhiteSpace(Convert.ToString(global::Microsoft.Win32.Registry.GetValue(registryKey + ReleaseSuffix, REGISTRY_PROPERTY_TRACELOG, null))))
                         registryKey = _registryKey_ZenbeRia_Wow32;
                     return registryKey + ReleaseSuffix;
                 }
