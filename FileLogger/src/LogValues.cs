@@ -9,7 +9,7 @@ namespace FileLogger
         public static class Paths
         {
             private static string _zenberiaFolderName = "ZenbeRia";
-            public static string LogsFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ZenbeRiaFolderName, "Logs");
+            public static string LogsFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ZenbeRiaFolderName, LogsFolderName);
 
             public const string LogsFolderName = "Logs";
             public static string ZenbeRiaFolderName

@@ -43,7 +43,7 @@ namespace FenveRo.Helpers
         {
             var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "POST";
-            request.Timeout = 30 * 1000;
+            request.Timeout = TimeOut * 1000;
 
             if (headers != null && headers.Count > 0)
                 request.Headers.Add(headers);
@@ -62,9 +62,7 @@ namespace FenveRo.Helpers
                 {
                     using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
-                        T output = default(T);
-
-                        output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+                        T output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
 
                         return new Response<T>
                         {
@@ -170,7 +168,7 @@ namespace FenveRo.Helpers
         {
             var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "PUT";
-            request.Timeout = 30 * 1000;
+            request.Timeout = TimeOut * 1000;
 
             if (headers != null && headers.Count > 0)
                 request.Headers.Add(headers);
@@ -189,9 +187,7 @@ namespace FenveRo.Helpers
                 {
                     using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
-                        T output = default(T);
-
-                        output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+                        T output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
 
                         return new Response<T>
                         {
@@ -233,7 +229,7 @@ namespace FenveRo.Helpers
         {
             var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "PATCH";
-            request.Timeout = 30 * 1000;
+            request.Timeout = TimeOut * 1000;
 
             if (headers != null && headers.Count > 0)
                 request.Headers.Add(headers);
@@ -294,7 +290,7 @@ namespace FenveRo.Helpers
         {
             var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "DELETE";
-            request.Timeout = 30 * 1000;
+            request.Timeout = TimeOut * 1000;
 
             if (headers != null && headers.Count > 0)
                 request.Headers.Add(headers);
@@ -313,9 +309,7 @@ namespace FenveRo.Helpers
                 {
                     using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
-                        T output = default(T);
-
-                        output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+                        T output = JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
 
                         return new Response<T>
                         {
@@ -356,7 +350,7 @@ namespace FenveRo.Helpers
         {
             var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "GET";
-            request.Timeout = 30 * 1000;
+            request.Timeout = TimeOut * 1000;
 
             if (headers != null && headers.Count > 0)
                 request.Headers.Add(headers);
@@ -370,9 +364,7 @@ namespace FenveRo.Helpers
                 {
                     using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
-                        T output = default(T);
-
-                        output = JsonConvert.DeserializeObject<T>(await reader.ReadToEndAsync());
+                        T output = JsonConvert.DeserializeObject<T>(await reader.ReadToEndAsync());
 
                         return new Response<T>
                         {
