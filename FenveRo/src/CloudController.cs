@@ -65,7 +65,7 @@ namespace FenveRo
             {
                 string message = string.Empty;
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudAccountResponse)null;
+                    return null;
             }
 
             CloudAccountResponse accountResponse = new CloudAccountResponse();
@@ -92,7 +92,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudStatusResponse)null;
+                    return null;
             }
             CloudStatusResponse statusResponse = new CloudStatusResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -126,7 +126,7 @@ namespace FenveRo
             {
                 string message = string.Empty;
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudNewProjectResponse)null;
+                    return null;
             }
             CloudProject cp = new CloudProject()
             {
@@ -158,7 +158,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectResponse)null;
+                    return null;
             }
             CloudProjectResponse projectResponse = new CloudProjectResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -182,7 +182,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudMachineResponse)null;
+                    return null;
             }
             
             CloudMachineResponse machineResponse = new CloudMachineResponse();
@@ -212,7 +212,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudCutFile[])null;
+                    return null;
             }
             CloudCutFileGetAllResponse cutfileResponse = new CloudCutFileGetAllResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -242,7 +242,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudCutFile)null;
+                    return null;
             }
             CloudCutFileGetResponse cutfileResponse = new CloudCutFileGetResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -251,7 +251,7 @@ namespace FenveRo
                 Task.Run(async () =>
                 {
                     ApiRequestHelper.Response<CloudCutFileGetResponse> response = await ApiRequestHelper.GetRequest<CloudCutFileGetResponse>(string.Format("{0}/read_single.php?cutfile_id={1}", 
-                        (object)Paths.psAPI_CutFile, (object)cutFileId), webHeaderCollection);
+                        Paths.psAPI_CutFile, cutFileId), webHeaderCollection);
                     if (response.Status == HttpStatusCode.Unauthorized)
                         CloudController.CheckCredentials(email, password, out message);
                     if (response.Result != null)
@@ -308,7 +308,7 @@ namespace FenveRo
             {
                 message = string.Empty;
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectPart)null;
+                    return null;
             }
             CloudProjectPartResponse projectPartResponse = new CloudProjectPartResponse();
             string postData = "?&item_code=" + Uri.EscapeDataString(itemCode);
@@ -334,7 +334,7 @@ namespace FenveRo
             message = projectPartResponse.message;
             if (projectPartResponse.project_parts != null && projectPartResponse.project_parts.Any())
                 return projectPartResponse.project_parts.First();
-            return (CloudProjectPart)null;
+            return null;
         }
         
         public static CloudProjectPart[] GetCloudProjectParts(int projectId, int cutfileId, string email, string password, string appKey, out string message)
@@ -344,7 +344,7 @@ namespace FenveRo
             {
                 message = string.Empty;
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectPart[])null;
+                    return null;
             }
             CloudProjectPartResponse projectPartResponse = new CloudProjectPartResponse();
             string postData = string.Format("?project_id={0}", projectId);
@@ -373,7 +373,7 @@ namespace FenveRo
             }
             message = projectPartResponse.message;
             if (projectPartResponse.project_parts != null && projectPartResponse.project_parts.Any())
-                return projectPartResponse.project_parts.ToArray<CloudProjectPart>();
+                return projectPartResponse.project_parts.ToArray();
             return new CloudProjectPart[0];
         }
         
@@ -384,7 +384,7 @@ namespace FenveRo
             {
                 message = string.Empty;
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectPart[])null;
+                    return null;
             }
             CloudProjectPartResponse projectPartResponse = new CloudProjectPartResponse();
             string postData = string.Format("?machine_id={0}",machineId);
@@ -417,7 +417,7 @@ namespace FenveRo
             }
             message = projectPartResponse.message;
             if (projectPartResponse.project_parts != null && projectPartResponse.project_parts.Any())
-                return projectPartResponse.project_parts.ToArray<CloudProjectPart>();
+                return projectPartResponse.project_parts.ToArray();
             return new CloudProjectPart[0];
         }
         
@@ -428,7 +428,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectFileResponse)null;
+                    return null;
             }
             CloudProjectFileResponse projectFileResponse = new CloudProjectFileResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -458,7 +458,7 @@ namespace FenveRo
             if (string.IsNullOrEmpty(CloudController.token) || new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds() > CloudController.token_expiration)
             {
                 if (!CloudController.CheckCredentials(email, password, out message))
-                    return (CloudProjectFileResponse)null;
+                    return null;
             }
             CloudProjectFileResponse projectFileResponse = new CloudProjectFileResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
@@ -579,7 +579,7 @@ namespace FenveRo
                 WebHeaderCollection webHeaderCollection = GenerateHeaders(appKey);
                 Task.Run(async () =>
                 {
-                    ApiRequestHelper.Response<CloudCutFileResponse> response = await ApiRequestHelper.PostRequest<CloudCutFileResponse>(Paths.psAPI_CutFile + "/create.php", JsonConvert.SerializeObject((object)ccf), webHeaderCollection);
+                    ApiRequestHelper.Response<CloudCutFileResponse> response = await ApiRequestHelper.PostRequest<CloudCutFileResponse>(Paths.psAPI_CutFile + "/create.php", JsonConvert.SerializeObject(ccf), webHeaderCollection);
                     if (response.Status == HttpStatusCode.Unauthorized)
                     {
                         string retryMessage = string.Empty;
@@ -603,7 +603,7 @@ namespace FenveRo
                 projectPart.project_id = ccf.project_id.Value;
                 projectPart.cutfile_id = cutfile_id;
             }
-            foreach (List<CloudProjectPart> cloudProjectPartList in projectParts.ChunkBy<CloudProjectPart>(100))
+            foreach (List<CloudProjectPart> cloudProjectPartList in projectParts.ChunkBy(100))
             {
                 CloudProjectPartRequest cppr = new CloudProjectPartRequest()
                 {
@@ -618,7 +618,7 @@ namespace FenveRo
                     WebHeaderCollection webHeaderCollection = GenerateHeaders(appKey);
                     Task.Run(async () =>
                     {
-                        ApiRequestHelper.Response<CloudProjectPartResponse> response = await ApiRequestHelper.PostRequest<CloudProjectPartResponse>(Paths.psAPI_ProjectPart + "/create.php", JsonConvert.SerializeObject((object)cppr), webHeaderCollection);
+                        ApiRequestHelper.Response<CloudProjectPartResponse> response = await ApiRequestHelper.PostRequest<CloudProjectPartResponse>(Paths.psAPI_ProjectPart + "/create.php", JsonConvert.SerializeObject(cppr), webHeaderCollection);
                         if (response.Status == HttpStatusCode.Unauthorized)
                         {
                             string retryMessage = string.Empty;
@@ -642,16 +642,16 @@ namespace FenveRo
                     return false;
                 }
             }
-            if (captureImages && ((IEnumerable<FileInfo>)files).Any<FileInfo>())
+            if (captureImages && files.Any())
             {
-                for (int index = 0; index < ((IList<FileInfo>)files).Count<FileInfo>(); ++index)
+                for (int index = 0; index < files.Length; ++index)
                 {
                     success = false;
                     FileInfo file = files[index];
                     CloudProjectFile cpf = new CloudProjectFile();
-                    cpf.user_id = new int?(ccf.user_id.Value);
-                    cpf.project_id = new int?(ccf.project_id.Value);
-                    cpf.cutfile_id = new int?(cutfile_id);
+                    cpf.user_id = ccf.user_id.Value;
+                    cpf.project_id = ccf.project_id.Value;
+                    cpf.cutfile_id = cutfile_id;
                     cpf.project_file_name = file.Name;
                     cpf.project_file_spool = Path.GetFileNameWithoutExtension(file.Name);
                     CloudProjectFileResponse cloudProjectFileResponse = new CloudProjectFileResponse();
@@ -659,7 +659,7 @@ namespace FenveRo
                     Task.Run(async () =>
                     {
                         ApiRequestHelper.Response<CloudProjectFileResponse> response = await ApiRequestHelper.PostRequest<CloudProjectFileResponse>(Paths.psAPI_ProjectFile + "/create.php", 
-                            JsonConvert.SerializeObject((object)cpf), file.FullName, webHeaderCollection);
+                            JsonConvert.SerializeObject(cpf), file.FullName, webHeaderCollection);
                         if (response.Status == HttpStatusCode.Unauthorized)
                         {
                             string retryMessage;
@@ -727,9 +727,9 @@ namespace FenveRo
                     return false;
             }
             JObject jobject = new JObject();
-            jobject["machine_id"] = (JToken)machineId;
-            jobject["device_id"] = (JToken)deviceId;
-            string postData = JsonConvert.SerializeObject((object)jobject);
+            jobject["machine_id"] = machineId;
+            jobject["device_id"] = deviceId;
+            string postData = JsonConvert.SerializeObject(jobject);
             ApiResponse registerResponse = new ApiResponse();
             for (int index = 1; index < CloudController.maxRetries; ++index)
             {
