@@ -359,10 +359,10 @@ namespace FileLogger
 
         private string formatMessage(MessageItem item)
         {
-            string strMessage1 = item.Message.TrimEnd();
-            strMessage1 = strMessage1.Trim("\r\n".ToCharArray());
-            string strMessage2 = item.Timestamp.ToString("o");
-            return string.Format("{0} [{1}] {2}: {3}", strMessage2, item.ThreadId, item.LoggingLevel.ToString(), strMessage1) + Environment.NewLine;
+            string message = item.Message.TrimEnd();
+            message = message.Trim("\r\n".ToCharArray());
+            string timestamp = item.Timestamp.ToString("o");
+            return string.Format("{0} [{1}] {2}: {3}", timestamp, item.ThreadId, item.LoggingLevel.ToString(), message) + Environment.NewLine;
         }
 
         private string addMethodName(string message)

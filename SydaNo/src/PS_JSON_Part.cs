@@ -75,7 +75,7 @@ namespace SydaNo
         public bool ManualCutOrder { get; set; }
 
         [JsonProperty(Required = Required.Default, DefaultValueHandling = DefaultValueHandling.Ignore)]
-        [Range(0, (int)int.MaxValue)]
+        [Range(0, int.MaxValue)]
         public int? NumScheduledParts { get; set; }
 
         [ReadOnlyForUser]

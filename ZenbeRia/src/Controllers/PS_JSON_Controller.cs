@@ -385,7 +385,7 @@ namespace ZenbeRia.Controllers
                         saddle.WallThickness = match.WallThickness;
                     }
                 }
-                saddle.WallThickness = saddle.WallThickness > 0 ? saddle.WallThickness : ((decimal)0.125);
+                saddle.WallThickness = saddle.WallThickness > 0 ? saddle.WallThickness : 0.125m;
                 saddle.CreateAsPart = true;
             }
             foreach (var saddle in extensions)
@@ -427,7 +427,7 @@ namespace ZenbeRia.Controllers
                 }
                 else
                 {
-                    saddle.WallThickness = saddle.WallThickness > 0 ? saddle.WallThickness : ((decimal)0.125);
+                    saddle.WallThickness = saddle.WallThickness > 0 ? saddle.WallThickness : 0.125m;
                     saddle.CreateAsPart = true;
                 }
             }
@@ -742,7 +742,7 @@ namespace ZenbeRia.Controllers
                                 }
                                 else if (part.Units == enum_Units.Millimeters)
                                 {
-                                    totalLength += part.Length / (decimal)25.4;
+                                    totalLength += part.Length / 25.4m;
                                 }
                             }
                         }
@@ -902,7 +902,7 @@ namespace ZenbeRia.Controllers
                                 }
                                 else if (part.Units == enum_Units.Millimeters)
                                 {
-                                    totalLength += part.Length / (decimal)25.4;
+                                    totalLength += part.Length / 25.4m;
                                 }
                             }
                         }

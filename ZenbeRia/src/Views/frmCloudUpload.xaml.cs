@@ -306,9 +306,9 @@ namespace ZenbeRia.Views
             gtpProjects = new List<StratusProject>();
 
             gtpProjectSpinner.Visibility = Visibility.Visible;
-            List<StratusProject> P = await TorneNexAPIUtility.GetProjects(SettingsController.psSettings.gtpAPIKey);
+            List<StratusProject> projectList = await TorneNexAPIUtility.GetProjects(SettingsController.psSettings.gtpAPIKey);
             // A null result leaves the list empty, and the "not found" message is shown.
-            if (P != null) gtpProjects = P;
+            if (projectList != null) gtpProjects = projectList;
             gtpProjectSpinner.Visibility = Visibility.Hidden;
 
             if (gtpProjects.Any())
@@ -346,8 +346,8 @@ namespace ZenbeRia.Views
             gtpPackageCategories = new List<StratusPackageCategory>();
 
             gtpPackageCategorySpinner.Visibility = Visibility.Visible;
-            List<StratusPackageCategory> C = await TorneNexAPIUtility.GetPackageCategories(SettingsController.psSettings.gtpAPIKey);
-            if (C != null) gtpPackageCategories = C;
+            List<StratusPackageCategory> categoryList = await TorneNexAPIUtility.GetPackageCategories(SettingsController.psSettings.gtpAPIKey);
+            if (categoryList != null) gtpPackageCategories = categoryList;
             gtpPackageCategorySpinner.Visibility = Visibility.Hidden;
 
             if (gtpPackageCategories.Any())
@@ -389,10 +389,10 @@ namespace ZenbeRia.Views
             StratusProject project = gtpProjects.First(x => x.name == cmbGTPProject.SelectedValue.ToString());
 
             gtpModelSpinner.Visibility = Visibility.Visible;
-            List<StratusModel> M = await TorneNexAPIUtility.GetModels(SettingsController.psSettings.gtpAPIKey, project.id);
+            List<StratusModel> modelList = await TorneNexAPIUtility.GetModels(SettingsController.psSettings.gtpAPIKey, project.id);
             // Only models flagged isFieldOrderz are offered. The message below tells the user how
             // to get such a model when none qualify.
-            if (M != null) gtpModels = M.Where(x => x.isFieldOrderz).ToList();
+            if (modelList != null) gtpModels = modelList.Where(x => x.isFieldOrderz).ToList();
             gtpModelSpinner.Visibility = Visibility.Hidden;
 
             if (gtpModels.Any())
@@ -450,8 +450,8 @@ namespace ZenbeRia.Views
                 uri = uri + "&name%20%3D%3D%20%22" + Uri.EscapeDataString(packageName) + "%22";
             }
 
-            List<StratusPackage> P = await TorneNexAPIUtility.GetPackages(SettingsController.psSettings.gtpAPIKey, model.id, uri);
-            if (P != null) gtpPackages = P;
+            List<StratusPackage> packageList = await TorneNexAPIUtility.GetPackages(SettingsController.psSettings.gtpAPIKey, model.id, uri);
+            if (packageList != null) gtpPackages = packageList;
             gtpModelSpinner.Visibility = Visibility.Collapsed;
         }
         #endregion
@@ -761,15 +761,15 @@ namespace ZenbeRia.Views
 
                             using (FileStream fs = File.Create(cutListFile))
                             {
-                                Byte[] title = new UTF8Encoding(true).GetBytes(JsonConvert.SerializeObject(cutlist));
-                                fs.Write(title, 0, title.Length);
+                                Byte[] content = new UTF8Encoding(true).GetBytes(JsonConvert.SerializeObject(cutlist));
+                                fs.Write(content, 0, content.Length);
                             }
 
-                            StratusPackageAttachment attachment1 = await TorneNexAPIUtility.CreatePackageAttachment(SettingsController.psSettings.gtpAPIKey, package.id, cutListFile);
+                            StratusPackageAttachment cutListAttachment = await TorneNexAPIUtility.CreatePackageAttachment(SettingsController.psSettings.gtpAPIKey, package.id, cutListFile);
                             // The first failed cut-list upload stops the loop. The package already
                             // exists on the server at this point, and earlier attachments remain
                             // there.
-                            if (attachment1 == null)
+                            if (cutListAttachment == null)
                             {
                                 TraceLog.Warning("STRATUS: There was an issue uploading the Package cut list.");
                                 ConfirmationViewUtility.DisplayConfirmationView("STRATUS: There was an issue uploading the Package cut list.", MessageType.Error);
@@ -784,8 +784,8 @@ namespace ZenbeRia.Views
                         // are not checked for existence here, unlike the cloud branch.
                         foreach (PS_JSON_Part part in _cloudProjectFiles)
                         {
-                            StratusPackageAttachment attachment2 = await TorneNexAPIUtility.CreatePackageAttachment(SettingsController.psSettings.gtpAPIKey, package.id, part.ImportedFrom);
-                            if (attachment2 == null)
+                            StratusPackageAttachment fileAttachment = await TorneNexAPIUtility.CreatePackageAttachment(SettingsController.psSettings.gtpAPIKey, package.id, part.ImportedFrom);
+                            if (fileAttachment == null)
                             {
                                 errCount++;
                             }
