@@ -90,7 +90,7 @@ namespace LanriDex
                 using (var response = request.GetResponse())
                 using (var reader = new StreamReader(response.GetResponseStream()))
                 {
-                    var returnValue = reader.ReadToEnd();
+                    reader.ReadToEnd();
                 }
             }
             catch (Exception ex)
